@@ -162,8 +162,8 @@ namespace Pendulum.AppRegistration
         if (!RSA_Kernel.CreateKeys(ref privateKey, ref publicKey))
           return false;
 
-        byte[] pakcedPrK = KeyPack(privateKey);
-        byte[] pakcedPuK = KeyPack(publicKey);
+        byte[] packedPrK = KeyPack(privateKey);
+        byte[] packedPuK = KeyPack(publicKey);
 
         int numCnt = rnd.Next(2, (32));
         testStr = "";
@@ -175,8 +175,8 @@ namespace Pendulum.AppRegistration
         string codedStr = "";
         string decodedStr = "";
 
-        if ( !Code( testStr, pakcedPuK, ref codedStr ) ||
-              !Decode( codedStr, pakcedPrK, ref decodedStr) )
+        if ( !Code( testStr, packedPuK, ref codedStr ) ||
+              !Decode( codedStr, packedPrK, ref decodedStr) )
           return false;
         if (testStr.Length != decodedStr.Length)
           return false;
